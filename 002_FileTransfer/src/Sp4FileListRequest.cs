@@ -229,7 +229,7 @@ namespace FileTransfer
                             DateTimeStyles.AssumeLocal, out dateTime))
                         {
                             fileList.Add(new RemoteFileInfo(device,
-                                (fields[8] == "D") ? (RemoteFileTypeEnum.Directory) : (RemoteFileTypeEnum.File),
+                                (fields[8] == "D") ? (RemoteFileTypeEnum.Folder) : (RemoteFileTypeEnum.File),
                                 Path.Combine(PathName, fields[5]), fileLength, dateTime));
 
                             // The total is taken from the first valid line and used as the

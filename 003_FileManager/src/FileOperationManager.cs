@@ -180,7 +180,7 @@ namespace FileManager
         {
             get
             {
-                return AllOperationItems.Any(item => item.FileOperation.Status == RemoteFileOperationStatusEnum.Running);
+                return AllOperationItems.Any(item => item.FileOperation.Status == RemoteFileOperationStatusEnum.Started);
             }
         }
 

@@ -22,7 +22,7 @@ namespace FileManager
 
         public override int GetImageIndex()
         {
-            return (int)ImageListIndex.SmallIcon_GoUp;
+            return (int)Browser.ImageEnum.Parent;
         }
 
         public override void ItemDoubleClick()

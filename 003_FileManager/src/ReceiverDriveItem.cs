@@ -45,12 +45,12 @@ namespace FileManager
             switch(driveType)
             {
                 case RemoteDriveTypeEnum.Fixed:
-                    return (int)ImageListIndex.SmallIcon_Drive_Fixed;
+                    return (int)Browser.ImageEnum.FixedDisk;
                 case RemoteDriveTypeEnum.Removable:
-                    return (int)ImageListIndex.SmallIcon_Drive_Removable;
+                    return (int)Browser.ImageEnum.Removable;
             }
 
-            return (int)ImageListIndex.SmallIcon_Drive;
+            return (int)Browser.ImageEnum.FixedDisk;
         }
 
         public override string GetDisplayName()

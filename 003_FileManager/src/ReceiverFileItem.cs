@@ -47,7 +47,7 @@ namespace FileManager
                 
         public override int GetImageIndex()
         {
-            return (int)ImageListIndex.SmallIcon_File;
+            return (int)Browser.ImageEnum.File;
         }
 
         #endregion

@@ -39,7 +39,7 @@ namespace FileManager
                 
         public override int GetImageIndex()
         {
-            return (int)ImageListIndex.SmallIcon_Folder;
+            return (int)Browser.ImageEnum.Folder;
         }
 
         public override void ItemDoubleClick()
