@@ -164,8 +164,10 @@ namespace FileTransfer
 			else
 			{
 				// This branch is also reached for an empty chain or after a failed step. Clients
-				// get a final notification here and must check Failed.
-				OnAsyncResponseReceived();
+				// get a final notification here and must check Failed. The base notification is
+				// called directly, so a derived chain that reads each step's reply in its override
+				// does not read the port again.
+				base.OnAsyncResponseReceived();
 			}
 		}
 

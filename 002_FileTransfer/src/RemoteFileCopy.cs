@@ -3,6 +3,7 @@ using System.Linq;
 using System.IO;
 using GarviRo.Diagnostics;
 using System.Threading;
+using System.Runtime.CompilerServices;
 
 namespace FileTransfer
 {
@@ -131,6 +132,7 @@ namespace FileTransfer
 		/// associated asynchronous request/response cycle is also canceled. The local file received from the remote device is closed, but it is left to user
 		/// to decide if it should be kept or thrown away, buffered data is flushed to the file, if any.
 		/// </summary>
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public override void Cancel()
 		{
 			// Cancel does nothing once the operation has succeeded, failed or already been
@@ -283,7 +285,9 @@ namespace FileTransfer
 			Request.Send();
 		}
 
-		// Response will hold the data in binary form
+		// Response will hold the data in binary form. Synchronized with Cancel, which closes the
+		// local file on another thread, so a block being written is finished first.
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		private void Download_Request_AsyncResponseReceived(object sender, EventArgs e)
 		{
 			// Request is replaced for every block, so the handler is detached from this one before

@@ -111,8 +111,9 @@ namespace FileTransfer
             // Loop while port is open
             do
             {
-                // If port is open and bytes avaialable to read
-                if (ComPort.IsOpen && ComPort.BytesToRead >= ComPort.ReceivedBytesThreshold)
+                // If port is open and bytes avaialable to read. ReceivedBytesThreshold is never
+                // set, so its default of 1 is used: Mono does not implement that property.
+                if (ComPort.IsOpen && ComPort.BytesToRead >= 1)
                 {
                     // Trigger async event
                     OnAsyncDataReceived();

@@ -257,8 +257,10 @@ namespace FileManager
 
         private void remoteFileCopyOperation_Completed(object sender, RemoteFileOperationCompletedEventArgs e)
         {
-            // Also runs for uploads, where the rename or delete is handled by RemoteFileCopy.
-            FinalizeCopyDestinationFile(sender as RemoteFileCopy, ComputerBrowser.BrowserPath);
+            // Only a download's .PART file is renamed or deleted; an upload's local file is its
+            // source and stays in place.
+            if ((sender as RemoteFileCopy).CopyDirection == RemoteFileCopyDirectionEnum.Download)
+                FinalizeCopyDestinationFile(sender as RemoteFileCopy, ComputerBrowser.BrowserPath);
             ComputerBrowser.Refresh();
             Refresh();
 
