@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using GarviRo.Diagnostics;
+using Xunit;
+
+namespace FileManager.Tests
+{
+	/// <summary>
+	/// The PC side and the window: browsing, creating a folder, the port list and the remembered
+	/// port and speed, and the log file.
+	/// </summary>
+	public class ComputerTests
+	{
+		private static string[] Names(ListView listView)
+		{
+			return listView.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray();
+		}
+
+		private static void Open(ListView listView, string name)
+		{
+			(listView.Items.Cast<ListViewItem>().First(item => item.Text == name).Tag as BrowserItem).ItemDoubleClick();
+		}
+
+		[Fact]
+		public void ThePcListShowsTheRootAndFoldersOpenAndGoUp()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "pc-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(folder, "sub"));
+			File.WriteAllText(Path.Combine(folder, "file.txt"), "text");
+			ListView listView = new ListView();
+			TextBox pathBox = new TextBox();
+			ComputerBrowser browser = new ComputerBrowser(listView, pathBox);
+
+			browser.Start();
+			Assert.Equal("Computer", pathBox.Text);
+			Assert.Equal(Path.GetFileName(Environment.GetFolderPath(Environment.SpecialFolder.Desktop)), listView.Items[0].Text);
+			Assert.Equal(Path.GetFileName(Environment.GetFolderPath(Environment.SpecialFolder.Personal)), listView.Items[1].Text);
+			Assert.Contains("/", Names(listView));
+
+			// From the root drive down to the folder, one double-click a level.
+			Open(listView, "/");
+			foreach (string name in folder.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+				Open(listView, name);
+			Assert.Equal(folder, pathBox.Text);
+			Assert.Equal(new[] { "..", "sub", "file.txt" }, Names(listView));
+			Assert.Equal("TXT File", listView.Items[2].SubItems[2].Text);
+
+			Open(listView, "sub");
+			Assert.Equal(new[] { ".." }, Names(listView));
+			Open(listView, "..");
+			Assert.Equal(folder, pathBox.Text);
+			Directory.Delete(folder, true);
+		}
+
+		[Fact]
+		public void CreateDirectoryCreatesTheNamedFolder()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "pc-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			using (CreateDirectoryForm form = new CreateDirectoryForm(folder))
+			{
+				form.Shown += (sender, e) =>
+				{
+					form.Controls.Find("nameTextBox", true)[0].Text = "New data";
+					(form.Controls.Find("okButton", true)[0] as Button).PerformClick();
+				};
+				Assert.Equal(DialogResult.OK, form.ShowDialog());
+				Assert.Equal(Path.Combine(folder, "New data"), form.FullPath);
+				Assert.True(Directory.Exists(form.FullPath));
+			}
+			Directory.Delete(folder, true);
+		}
+
+		[Fact]
+		public void TheWindowListsThePortsThereAndRemembersPortAndSpeed()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "pc-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, "COM3"), "");
+			File.WriteAllText(Path.Combine(folder, "COM12"), "");
+			string workingFolder = Environment.CurrentDirectory;
+			Settings settings = new Settings();
+			string lastCom = settings.LastCOM;
+			int lastBaudRate = settings.LastBaudRate;
+			try
+			{
+				Environment.CurrentDirectory = folder;
+				settings.SaveLastCOM("COM12");
+				settings.SaveLastBaudRate(19200);
+				using (MainForm form = new MainForm())
+				{
+					form.Show();
+					ComboBox ports = Field<ComboBox>(form, "portComboBox");
+					ComboBox speeds = Field<ComboBox>(form, "baudRateComboBox");
+					Assert.Equal(new[] { "COM12", "COM3" }, ports.Items.Cast<string>().ToArray());
+					Assert.Equal("COM12", ports.SelectedItem);
+					Assert.Equal("19200", speeds.SelectedItem);
+					Assert.Equal(12, speeds.Items.Count);
+					Assert.True(Field<Button>(form, "connectButton").Enabled);
+					form.Close();
+				}
+			}
+			finally
+			{
+				Environment.CurrentDirectory = workingFolder;
+				settings.SaveLastCOM(lastCom);
+				settings.SaveLastBaudRate(lastBaudRate);
+				Directory.Delete(folder, true);
+			}
+		}
+
+		private static T Field<T>(object owner, string name)
+		{
+			return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+		}
+
+		[Fact]
+		public void TheLogFileStampsEveryLine()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "log-" + Guid.NewGuid().ToString("N"), "day.log");
+			LogFile log = LogFile.FromPath(file);
+			log.WriteLine("Start: {0}", "File Manager\r\nsecond line");
+			string[] lines = File.ReadAllLines(file);
+			Assert.Equal(2, lines.Length);
+			Assert.Matches(@"^\d\d:\d\d:\d\d: Start: File Manager$", lines[0]);
+			Assert.Matches(@"^\d\d:\d\d:\d\d: second line$", lines[1]);
+			Directory.Delete(Path.GetDirectoryName(file), true);
+		}
+	}
+}

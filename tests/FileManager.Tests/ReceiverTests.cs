@@ -1,0 +1,295 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using FileTransfer;
+using Xunit;
+
+namespace FileManager.Tests
+{
+	/// <summary>
+	/// The receiver jobs, each through SerialConnection and Sp4Device over a pty to the receiver
+	/// stand-in, with the browsers and the operation queue joined as MainForm joins them.
+	/// </summary>
+	public class ReceiverTests
+	{
+		private static string[] Names(ListView listView)
+		{
+			return listView.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray();
+		}
+
+		private static ReceiverBrowser StartBrowser(Receiver receiver, ListView listView)
+		{
+			receiver.Identify();
+			ReceiverBrowser browser = new ReceiverBrowser(listView, new TextBox(), receiver.Device);
+			ManualResetEvent received = new ManualResetEvent(false);
+			browser.DriveListRequestReceived += (sender, e) => received.Set();
+			browser.Start();
+			Assert.True(received.WaitOne(20000));
+			return browser;
+		}
+
+		private static void Open(ListView listView, string name)
+		{
+			ListViewItem row = listView.Items.Cast<ListViewItem>().First(item => item.Text == name);
+			listView.Items.Clear();
+			(row.Tag as BrowserItem).ItemDoubleClick();
+		}
+
+		private static List<RemoteFileInfo> ListFiles(Receiver receiver, string drive)
+		{
+			AsyncRequest request = receiver.Device.GetFileListAsync(drive);
+			Receiver.Complete(request);
+			return receiver.Device.GetFileList(request);
+		}
+
+		/// <summary>
+		/// The queue as MainForm builds it, with the PC browser showing the given folder.
+		/// </summary>
+		private static FileOperationManager Manager(Receiver receiver, string computerFolder, out ManualResetEvent completed)
+		{
+			ListView receiverList = new ListView();
+			ReceiverBrowser receiverBrowser = new ReceiverBrowser(receiverList, new TextBox(), receiver.Device);
+			ComputerBrowser computerBrowser = new ComputerBrowser(new ListView(), new TextBox());
+			computerBrowser.BrowserPath = computerFolder;
+			FileOperationManager manager = new FileOperationManager(new ListView() { VirtualMode = true });
+			manager.SetBrowsers(receiverBrowser, computerBrowser);
+			ManualResetEvent done = new ManualResetEvent(false);
+			manager.Completed += (sender, e) => done.Set();
+			completed = done;
+			return manager;
+		}
+
+		private static string NewFolder()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "pc-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			return folder;
+		}
+
+		[Fact]
+		public void ConnectIdentifiesTheReceiverAndListsItsDrivesByName()
+		{
+			using (Receiver receiver = new Receiver("SP80"))
+			{
+				Directory.CreateDirectory(Path.Combine(receiver.Folder, "1"));
+				ListView listView = new ListView();
+				StartBrowser(receiver, listView);
+
+				Assert.Equal("SP80", receiver.Device.Name);
+				Assert.Equal(new[] { "Internal memory", "Log files", "SD card" }, Names(listView));
+			}
+		}
+
+		[Fact]
+		public void TheRemovableDriveFollowsTheModelAndIsLeftOutWithoutMedia()
+		{
+			using (Receiver receiver = new Receiver("MB1"))
+			{
+				Directory.CreateDirectory(Path.Combine(receiver.Folder, "2"));
+				ListView listView = new ListView();
+				StartBrowser(receiver, listView);
+				Assert.Equal(new[] { "Internal memory", "Log files", "USB memory" }, Names(listView));
+			}
+			using (Receiver receiver = new Receiver("SP80"))
+			{
+				ListView listView = new ListView();
+				StartBrowser(receiver, listView);
+				Assert.Equal(new[] { "Internal memory", "Log files" }, Names(listView));
+			}
+		}
+
+		[Fact]
+		public void OpeningADriveListsItsFilesAndGoingUpReturnsToTheDrives()
+		{
+			using (Receiver receiver = new Receiver())
+			{
+				receiver.AddFile("0", "G0001A26.347", 100000);
+				receiver.AddFile("0", "notes.txt", 12);
+				ListView listView = new ListView();
+				StartBrowser(receiver, listView);
+
+				Open(listView, "Internal memory");
+				Receiver.WaitFor(() => listView.Items.Count == 3);
+				Assert.Equal(new[] { "..", "G0001A26.347", "notes.txt" }, Names(listView));
+				ListViewItem file = listView.Items[1];
+				Assert.Equal(100000.ToString("N0"), file.SubItems[1].Text);
+				Assert.Equal("347 File", file.SubItems[2].Text);
+				Assert.Equal(DateTime.Today, DateTime.Parse(file.SubItems[3].Text).Date);
+
+				Open(listView, "..");
+				Receiver.WaitFor(() => listView.Items.Count == 2);
+				Assert.Equal(new[] { "Internal memory", "Log files" }, Names(listView));
+
+				// An empty drive shows only the way back up.
+				Open(listView, "Log files");
+				Receiver.WaitFor(() => listView.Items.Count == 1);
+				Assert.Equal(new[] { ".." }, Names(listView));
+			}
+		}
+
+		[Fact]
+		public void CopyDownloadsReceiverFilesIntoThePcFolder()
+		{
+			using (Receiver receiver = new Receiver())
+			{
+				byte[] first = receiver.AddFile("0", "G0001A26.347", 100000);
+				byte[] second = receiver.AddFile("0", "G0002A26.347", 65536);
+				receiver.Identify();
+				string folder = NewFolder();
+				ManualResetEvent completed;
+				FileOperationManager manager = Manager(receiver, folder, out completed);
+
+				foreach (RemoteFileInfo file in ListFiles(receiver, "0"))
+					manager.AddCopyOperation(file, folder);
+				Assert.True(manager.Run());
+				Assert.True(completed.WaitOne(30000));
+
+				Assert.Equal(first, File.ReadAllBytes(Path.Combine(folder, "G0001A26.347")));
+				Assert.Equal(second, File.ReadAllBytes(Path.Combine(folder, "G0002A26.347")));
+				Assert.Equal(2, Directory.GetFiles(folder).Length);
+				Assert.False(manager.IsRunning);
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void DeleteRemovesReceiverFiles()
+		{
+			using (Receiver receiver = new Receiver())
+			{
+				receiver.AddFile("0", "old.txt", 10);
+				receiver.Identify();
+				ManualResetEvent completed;
+				FileOperationManager manager = Manager(receiver, null, out completed);
+
+				manager.AddDeleteOperation(ListFiles(receiver, "0").Single());
+				manager.Run();
+				Assert.True(completed.WaitOne(20000));
+
+				Assert.Equal(RemoteFileOperationStatusEnum.Succeeded, manager.GetListItem(0).FileOperation.Status);
+				Assert.Empty(Directory.GetFiles(Path.Combine(receiver.Folder, "0")));
+			}
+		}
+
+		[Fact]
+		public void UploadWritesTheFileOnTheReceiverAndKeepsTheLocalFile()
+		{
+			using (Receiver receiver = new Receiver())
+			{
+				receiver.Identify();
+				string folder = NewFolder();
+				string local = Path.Combine(folder, "upload.bin");
+				byte[] content = new byte[5000];
+				new Random(1).NextBytes(content);
+				File.WriteAllBytes(local, content);
+				ManualResetEvent completed;
+				FileOperationManager manager = Manager(receiver, folder, out completed);
+
+				manager.AddCopyOperation(new FileInfo(local), new RemoteFileInfo(receiver.Device, Path.Combine("0", "upload.bin")));
+				manager.Run();
+				Assert.True(completed.WaitOne(20000));
+
+				Assert.Equal(RemoteFileOperationStatusEnum.Succeeded, manager.GetListItem(0).FileOperation.Status);
+				Assert.Equal(content, File.ReadAllBytes(Path.Combine(receiver.Folder, "0", "upload.bin")));
+				Assert.Equal(content, File.ReadAllBytes(local));
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void CancelStopsTheQueueAndRemovesPartialFiles()
+		{
+			using (Receiver receiver = new Receiver())
+			{
+				receiver.AddFile("0", "BIG1.bin", 4000000);
+				receiver.AddFile("0", "BIG2.bin", 4000000);
+				receiver.Identify();
+				string folder = NewFolder();
+				ManualResetEvent completed;
+				FileOperationManager manager = Manager(receiver, folder, out completed);
+				foreach (RemoteFileInfo file in ListFiles(receiver, "0"))
+					manager.AddCopyOperation(file, folder);
+				ManualResetEvent progressed = new ManualResetEvent(false);
+				manager.GetListItem(0).FileOperation.ProgressChanged += (sender, e) => progressed.Set();
+
+				manager.Run();
+				Assert.True(progressed.WaitOne(20000));
+				manager.Cancel();
+				Assert.True(completed.WaitOne(20000));
+
+				Assert.Equal(RemoteFileOperationStatusEnum.Cancelled, manager.GetListItem(0).FileOperation.Status);
+				Assert.Equal(RemoteFileOperationStatusEnum.Cancelled, manager.GetListItem(1).FileOperation.Status);
+				Assert.Empty(Directory.GetFiles(folder));
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void ARequestTheReceiverRefusesWithNakFails()
+		{
+			using (Receiver receiver = new Receiver())
+			{
+				receiver.Identify();
+				RemoteFileDelete delete = new RemoteFileDelete(new RemoteFileInfo(receiver.Device, Path.Combine("0", "missing.txt")));
+				ManualResetEvent completed = new ManualResetEvent(false);
+				delete.Completed += (sender, e) => completed.Set();
+				delete.Start();
+				Assert.True(completed.WaitOne(20000));
+				Assert.Equal(RemoteFileOperationStatusEnum.Failed, delete.Status);
+			}
+		}
+
+		[Fact]
+		public void APortThatCannotBeOpenedOrThatNoReceiverAnswersFailsTheConnect()
+		{
+			using (Receiver silent = new Receiver(program: "SYSTEM:\"cat > /dev/null\""))
+			{
+				Assert.True(silent.Device.Connect());
+				AsyncRequest request = silent.Device.GetIdentificationAsync();
+				Receiver.Complete(request);
+				Assert.True(request.Failed);
+				Assert.True(request.TimedOut);
+				Assert.False(silent.Device.GetIdentification(request));
+			}
+			Assert.False(new Sp4Device(new SerialConnection(Path.Combine(Path.GetTempPath(), "COM99"), 19200)).Connect());
+		}
+
+		[Fact]
+		public void AChainNotifiesEachStepAndItsEnd()
+		{
+			using (Receiver receiver = new Receiver())
+			{
+				Assert.True(receiver.Device.Connect());
+				AsyncRequestChain chain = new AsyncRequestChain(receiver.Connection, "$PASHQ,RID", "$PASHQ,PRT");
+				int notices = 0;
+				ManualResetEvent ended = new ManualResetEvent(false);
+				chain.AsyncResponseReceived += (sender, e) => { if (++notices == 3) ended.Set(); };
+				chain.Send();
+				Assert.True(ended.WaitOne(20000));
+				Thread.Sleep(500);
+				Assert.Equal(3, notices);
+				Assert.True(chain.Succeeded);
+			}
+		}
+
+		[Fact]
+		public void CheckResponseAcceptsOnlyAReplyWithItsChecksum()
+		{
+			Assert.Equal("$PASHR,ACK", Sp4Device.CheckResponse("$PASHR,ACK*3D\r\n"));
+			Assert.Equal("$PASHR,ACK", Sp4Device.CheckResponse("noise$PASHR,ACK*3d"));
+			Assert.Null(Sp4Device.CheckResponse("$PASHR,ACK*3E"));
+			Assert.Null(Sp4Device.CheckResponse("$PASHR,ACK*3"));
+			Assert.Null(Sp4Device.CheckResponse("$PASHQ,ACK*3D"));
+			Assert.Null(Sp4Device.CheckResponse(""));
+			// A "*" inside the body is passed over when its checksum does not match.
+			string body = "PASHR,RID,A*B";
+			byte checksum = 0;
+			foreach (char c in body)
+				checksum ^= (byte)c;
+			Assert.Equal("$" + body, Sp4Device.CheckResponse("$" + body + "*" + checksum.ToString("X2")));
+		}
+	}
+}
