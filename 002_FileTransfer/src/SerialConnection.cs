@@ -111,12 +111,20 @@ namespace FileTransfer
             // Loop while port is open
             do
             {
-                // If port is open and bytes avaialable to read. ReceivedBytesThreshold is never
-                // set, so its default of 1 is used: Mono does not implement that property.
-                if (ComPort.IsOpen && ComPort.BytesToRead >= 1)
+                try
                 {
-                    // Trigger async event
-                    OnAsyncDataReceived();
+                    // If port is open and bytes avaialable to read. ReceivedBytesThreshold is never
+                    // set, so its default of 1 is used: Mono does not implement that property.
+                    if (ComPort.IsOpen && ComPort.BytesToRead >= 1)
+                    {
+                        // Trigger async event
+                        OnAsyncDataReceived();
+                    }
+                }
+                catch (System.Exception) when (!ComPort.IsOpen)
+                {
+                    // Close on another thread can shut the port between IsOpen and BytesToRead;
+                    // the loop then ends.
                 }
             }
             while (ComPort.IsOpen);
