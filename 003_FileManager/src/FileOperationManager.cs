@@ -258,9 +258,10 @@ namespace FileManager
         private void remoteFileCopyOperation_Completed(object sender, RemoteFileOperationCompletedEventArgs e)
         {
             // Only a download's .PART file is renamed or deleted; an upload's local file is its
-            // source and stays in place.
+            // source and stays in place. The .PART file's folder is the one chosen when the copy
+            // was queued, whatever the PC list shows now.
             if ((sender as RemoteFileCopy).CopyDirection == RemoteFileCopyDirectionEnum.Download)
-                FinalizeCopyDestinationFile(sender as RemoteFileCopy, ComputerBrowser.BrowserPath);
+                FinalizeCopyDestinationFile(sender as RemoteFileCopy, (sender as RemoteFileCopy).LocalFile.DirectoryName);
             ComputerBrowser.Refresh();
             Refresh();
 

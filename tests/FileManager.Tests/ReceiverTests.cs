@@ -139,8 +139,9 @@ namespace FileManager.Tests
 				byte[] second = receiver.AddFile("0", "G0002A26.347", 65536);
 				receiver.Identify();
 				string folder = NewFolder();
+				// The PC list has moved on to another folder since the copy was queued.
 				ManualResetEvent completed;
-				FileOperationManager manager = Manager(receiver, folder, out completed);
+				FileOperationManager manager = Manager(receiver, Path.GetTempPath(), out completed);
 
 				foreach (RemoteFileInfo file in ListFiles(receiver, "0"))
 					manager.AddCopyOperation(file, folder);
