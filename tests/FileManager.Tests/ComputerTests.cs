@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using GarviRo.Diagnostics;
 using Xunit;
@@ -14,16 +13,6 @@ namespace FileManager.Tests
 	/// </summary>
 	public class ComputerTests
 	{
-		private static string[] Names(ListView listView)
-		{
-			return listView.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray();
-		}
-
-		private static void Open(ListView listView, string name)
-		{
-			(listView.Items.Cast<ListViewItem>().First(item => item.Text == name).Tag as BrowserItem).ItemDoubleClick();
-		}
-
 		[Fact]
 		public void ThePcListShowsTheRootAndFoldersOpenAndGoUp()
 		{
@@ -38,19 +27,19 @@ namespace FileManager.Tests
 			Assert.Equal("Computer", pathBox.Text);
 			Assert.Equal(Path.GetFileName(Environment.GetFolderPath(Environment.SpecialFolder.Desktop)), listView.Items[0].Text);
 			Assert.Equal(Path.GetFileName(Environment.GetFolderPath(Environment.SpecialFolder.Personal)), listView.Items[1].Text);
-			Assert.Contains("/", Names(listView));
+			Assert.Contains("/", Ui.Names(listView));
 
 			// From the root drive down to the folder, one double-click a level.
-			Open(listView, "/");
+			Ui.Open(listView, "/");
 			foreach (string name in folder.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
-				Open(listView, name);
+				Ui.Open(listView, name);
 			Assert.Equal(folder, pathBox.Text);
-			Assert.Equal(new[] { "..", "sub", "file.txt" }, Names(listView));
+			Assert.Equal(new[] { "..", "sub", "file.txt" }, Ui.Names(listView));
 			Assert.Equal("TXT File", listView.Items[2].SubItems[2].Text);
 
-			Open(listView, "sub");
-			Assert.Equal(new[] { ".." }, Names(listView));
-			Open(listView, "..");
+			Ui.Open(listView, "sub");
+			Assert.Equal(new[] { ".." }, Ui.Names(listView));
+			Ui.Open(listView, "..");
 			Assert.Equal(folder, pathBox.Text);
 			Directory.Delete(folder, true);
 		}
@@ -93,13 +82,13 @@ namespace FileManager.Tests
 				using (MainForm form = new MainForm())
 				{
 					form.Show();
-					ComboBox ports = Field<ComboBox>(form, "portComboBox");
-					ComboBox speeds = Field<ComboBox>(form, "baudRateComboBox");
+					ComboBox ports = Ui.Field<ComboBox>(form, "portComboBox");
+					ComboBox speeds = Ui.Field<ComboBox>(form, "baudRateComboBox");
 					Assert.Equal(new[] { "COM12", "COM3" }, ports.Items.Cast<string>().ToArray());
 					Assert.Equal("COM12", ports.SelectedItem);
 					Assert.Equal("19200", speeds.SelectedItem);
 					Assert.Equal(12, speeds.Items.Count);
-					Assert.True(Field<Button>(form, "connectButton").Enabled);
+					Assert.True(Ui.Field<Button>(form, "connectButton").Enabled);
 					form.Close();
 				}
 			}
@@ -110,11 +99,6 @@ namespace FileManager.Tests
 				settings.SaveLastBaudRate(lastBaudRate);
 				Directory.Delete(folder, true);
 			}
-		}
-
-		private static T Field<T>(object owner, string name)
-		{
-			return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 		}
 
 		[Fact]

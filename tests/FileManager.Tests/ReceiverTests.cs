@@ -15,27 +15,19 @@ namespace FileManager.Tests
 	/// </summary>
 	public class ReceiverTests
 	{
-		private static string[] Names(ListView listView)
-		{
-			return listView.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray();
-		}
-
-		private static ReceiverBrowser StartBrowser(Receiver receiver, ListView listView)
+		/// <summary>
+		/// Identifies the receiver and shows its drives, as Connect does; returns the receiver list.
+		/// </summary>
+		private static ListView StartBrowser(Receiver receiver)
 		{
 			receiver.Identify();
+			ListView listView = new ListView();
 			ReceiverBrowser browser = new ReceiverBrowser(listView, new TextBox(), receiver.Device);
 			ManualResetEvent received = new ManualResetEvent(false);
 			browser.DriveListRequestReceived += (sender, e) => received.Set();
 			browser.Start();
 			Assert.True(received.WaitOne(20000));
-			return browser;
-		}
-
-		private static void Open(ListView listView, string name)
-		{
-			ListViewItem row = listView.Items.Cast<ListViewItem>().First(item => item.Text == name);
-			listView.Items.Clear();
-			(row.Tag as BrowserItem).ItemDoubleClick();
+			return listView;
 		}
 
 		private static List<RemoteFileInfo> ListFiles(Receiver receiver, string drive)
@@ -75,11 +67,10 @@ namespace FileManager.Tests
 			using (Receiver receiver = new Receiver("SP80"))
 			{
 				Directory.CreateDirectory(Path.Combine(receiver.Folder, "1"));
-				ListView listView = new ListView();
-				StartBrowser(receiver, listView);
+				ListView listView = StartBrowser(receiver);
 
 				Assert.Equal("SP80", receiver.Device.Name);
-				Assert.Equal(new[] { "Internal memory", "Log files", "SD card" }, Names(listView));
+				Assert.Equal(new[] { "Internal memory", "Log files", "SD card" }, Ui.Names(listView));
 			}
 		}
 
@@ -89,15 +80,11 @@ namespace FileManager.Tests
 			using (Receiver receiver = new Receiver("MB1"))
 			{
 				Directory.CreateDirectory(Path.Combine(receiver.Folder, "2"));
-				ListView listView = new ListView();
-				StartBrowser(receiver, listView);
-				Assert.Equal(new[] { "Internal memory", "Log files", "USB memory" }, Names(listView));
+				Assert.Equal(new[] { "Internal memory", "Log files", "USB memory" }, Ui.Names(StartBrowser(receiver)));
 			}
 			using (Receiver receiver = new Receiver("SP80"))
 			{
-				ListView listView = new ListView();
-				StartBrowser(receiver, listView);
-				Assert.Equal(new[] { "Internal memory", "Log files" }, Names(listView));
+				Assert.Equal(new[] { "Internal memory", "Log files" }, Ui.Names(StartBrowser(receiver)));
 			}
 		}
 
@@ -108,25 +95,24 @@ namespace FileManager.Tests
 			{
 				receiver.AddFile("0", "G0001A26.347", 100000);
 				receiver.AddFile("0", "notes.txt", 12);
-				ListView listView = new ListView();
-				StartBrowser(receiver, listView);
+				ListView listView = StartBrowser(receiver);
 
-				Open(listView, "Internal memory");
+				Ui.Open(listView, "Internal memory");
 				Receiver.WaitFor(() => listView.Items.Count == 3);
-				Assert.Equal(new[] { "..", "G0001A26.347", "notes.txt" }, Names(listView));
+				Assert.Equal(new[] { "..", "G0001A26.347", "notes.txt" }, Ui.Names(listView));
 				ListViewItem file = listView.Items[1];
 				Assert.Equal(100000.ToString("N0"), file.SubItems[1].Text);
 				Assert.Equal("347 File", file.SubItems[2].Text);
 				Assert.Equal(DateTime.Today, DateTime.Parse(file.SubItems[3].Text).Date);
 
-				Open(listView, "..");
+				Ui.Open(listView, "..");
 				Receiver.WaitFor(() => listView.Items.Count == 2);
-				Assert.Equal(new[] { "Internal memory", "Log files" }, Names(listView));
+				Assert.Equal(new[] { "Internal memory", "Log files" }, Ui.Names(listView));
 
 				// An empty drive shows only the way back up.
-				Open(listView, "Log files");
+				Ui.Open(listView, "Log files");
 				Receiver.WaitFor(() => listView.Items.Count == 1);
-				Assert.Equal(new[] { ".." }, Names(listView));
+				Assert.Equal(new[] { ".." }, Ui.Names(listView));
 			}
 		}
 

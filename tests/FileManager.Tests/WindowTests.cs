@@ -14,11 +14,6 @@ namespace FileManager.Tests
 	/// </summary>
 	public class WindowTests
 	{
-		private static T Field<T>(object owner, string name)
-		{
-			return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-		}
-
 		/// <summary>
 		/// While it lives, clicks the first button there is of the given texts in each modal form
 		/// that opens, and notes the captions of those forms.
@@ -74,8 +69,8 @@ namespace FileManager.Tests
 			using (MainForm form = new MainForm())
 			{
 				form.Show();
-				ListView computerList = Field<ListView>(form, "computerListView");
-				Button deleteButton = Field<Button>(form, "deleteButton");
+				ListView computerList = Ui.Field<ListView>(form, "computerListView");
+				Button deleteButton = Ui.Field<Button>(form, "deleteButton");
 				Answer answer = new Answer("Yes", "OK");
 
 				// With nothing selected, the message asks for a file and nothing is deleted.
@@ -91,7 +86,7 @@ namespace FileManager.Tests
 				Assert.Equal("Delete PC file", answer.Captions.Last());
 				Assert.Equal(2, answer.Captions.Count);
 				Assert.False(File.Exists(Path.Combine(folder, "old.txt")));
-				Assert.Equal(new[] { ".." }, computerList.Items.Cast<ListViewItem>().Select(item => item.Text));
+				Assert.Equal(new[] { ".." }, Ui.Names(computerList));
 				answer.Dispose();
 				form.Close();
 			}
@@ -107,11 +102,11 @@ namespace FileManager.Tests
 				Assert.StartsWith("File Manager 1.0.0", form.Text);
 				using (Answer answer = new Answer("OK"))
 				{
-					Field<ToolStripMenuItem>(form, "aboutToolStripMenuItem").PerformClick();
+					Ui.Field<ToolStripMenuItem>(form, "aboutToolStripMenuItem").PerformClick();
 					Assert.Equal(new[] { "About File Manager" }, answer.Captions);
 				}
 
-				Field<ToolStripMenuItem>(form, "exitToolStripMenuItem").PerformClick();
+				Ui.Field<ToolStripMenuItem>(form, "exitToolStripMenuItem").PerformClick();
 				Assert.False(form.Visible);
 			}
 		}
