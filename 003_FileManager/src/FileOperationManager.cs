@@ -260,8 +260,9 @@ namespace FileManager
             // Only a download's .PART file is renamed or deleted; an upload's local file is its
             // source and stays in place. The .PART file's folder is the one chosen when the copy
             // was queued, whatever the PC list shows now.
-            if ((sender as RemoteFileCopy).CopyDirection == RemoteFileCopyDirectionEnum.Download)
-                FinalizeCopyDestinationFile(sender as RemoteFileCopy, (sender as RemoteFileCopy).LocalFile.DirectoryName);
+            RemoteFileCopy copyOperation = sender as RemoteFileCopy;
+            if (copyOperation.CopyDirection == RemoteFileCopyDirectionEnum.Download)
+                FinalizeCopyDestinationFile(copyOperation, copyOperation.LocalFile.DirectoryName);
             ComputerBrowser.Refresh();
             Refresh();
 
