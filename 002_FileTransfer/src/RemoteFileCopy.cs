@@ -105,6 +105,7 @@ namespace FileTransfer
 				else
 				{
 					OnCompleted(RemoteFileOperationStatusEnum.Failed);
+					return;
 				}
 			}
 			else  // == RemoteFileCopyDirectionEnum.Upload
@@ -120,6 +121,7 @@ namespace FileTransfer
 				else
 				{
 					OnCompleted(RemoteFileOperationStatusEnum.Failed);
+					return;
 				}
 			}
 
@@ -149,6 +151,8 @@ namespace FileTransfer
 					if (CopyDirection == RemoteFileCopyDirectionEnum.Upload)
 					{
 						Thread.Sleep(500);
+						// The block in flight stops listening before the close request takes its place.
+						Request.Acknowledge();
 						// The device is told to close the file at the local read position, which
 						// is the end of the last block read.
 						Request = RemoteFile.Location.CloseFileOnCancelAsync(RemoteFile.FileName, LocalStream.Position);
@@ -265,8 +269,8 @@ namespace FileTransfer
 			if (LocalStream != null)
 			{
 				LocalStream.Close();
-				// Null marks the copy as closed. The download handler ignores late responses when
-				// it sees null, and a second close does nothing.
+				// Null marks the copy as closed. The download and upload handlers ignore late
+				// responses when they see null, and a second close does nothing.
 				LocalStream = null;
 			}
 		}
@@ -513,10 +517,15 @@ namespace FileTransfer
 			Request.Send();
 		}
 
-		// Response will hold the data in binary form
+		// Response will hold the data in binary form. Synchronized with Cancel, like the download
+		// handler.
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		private void Upload_Request_AsyncResponseReceived(object sender, EventArgs e)
 		{
 			Request.AsyncResponseReceived -= Upload_Request_AsyncResponseReceived;
+
+			// Ignore responses after the local file has been closed.
+			if (LocalStream == null) return;
 
 			// Cache in case status changes.
 			TimedOut = Request.TimedOut;

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
+using System.IO.Ports;
 using System.Linq;
 using System.Windows.Forms;
 using GarviRo.Diagnostics;
@@ -9,7 +12,7 @@ namespace FileManager.Tests
 {
 	/// <summary>
 	/// The PC side and the window: browsing, creating a folder, the port list and the remembered
-	/// port and speed, and the log file.
+	/// port and speed, the port settings, and the log file.
 	/// </summary>
 	public class ComputerTests
 	{
@@ -102,7 +105,46 @@ namespace FileManager.Tests
 		}
 
 		[Fact]
-		public void TheLogFileStampsEveryLine()
+		public void PortSettingsAreEditedAsTextInAPropertyGridAndAppliedToAPort()
+		{
+			SerialPort source = new SerialPort("COM3", 9600, Parity.None, 8, StopBits.One);
+			using (Form form = new Form())
+			using (PropertyGrid grid = new PropertyGrid() { Parent = form })
+			{
+				ComPortSettings settings = new ComPortSettings(source);
+				grid.SelectedObject = settings;
+				form.Show();
+				GridItem root = grid.SelectedGridItem;
+				while (root.Parent != null)
+					root = root.Parent;
+				Dictionary<string, GridItem> items = root.GridItems.Cast<GridItem>()
+					.SelectMany(category => category.GridItems.Cast<GridItem>()).ToDictionary(item => item.Label);
+				Assert.Equal("COM3", items["Port"].Value);
+				Assert.Equal(9600, items["Speed"].Value);
+				string[,] texts = { { "Port", "COM7" }, { "Speed", "115200" }, { "Parity", "Even" }, { "Data bits", "7" }, { "Stop bits", "Two" } };
+				for (int row = 0; row < texts.GetLength(0); row++)
+				{
+					GridItem item = items[texts[row, 0]];
+					ITypeDescriptorContext context = (ITypeDescriptorContext)item;
+					item.PropertyDescriptor.SetValue(settings, item.PropertyDescriptor.Converter.ConvertFrom(context, null, texts[row, 1]));
+				}
+
+				SerialPort target = new SerialPort();
+				settings.ApplyTo(target);
+				Assert.Equal("COM7", target.PortName);
+				Assert.Equal(115200, target.BaudRate);
+				Assert.Equal(Parity.Even, target.Parity);
+				Assert.Equal(7, target.DataBits);
+				Assert.Equal(StopBits.Two, target.StopBits);
+
+				// Text off a property's list is refused.
+				Assert.ThrowsAny<Exception>(() => items["Parity"].PropertyDescriptor.Converter.ConvertFrom((ITypeDescriptorContext)items["Parity"], null, "even"));
+				Assert.ThrowsAny<Exception>(() => items["Speed"].PropertyDescriptor.Converter.ConvertFrom((ITypeDescriptorContext)items["Speed"], null, "fast"));
+			}
+		}
+
+		[Fact]
+		public void TheLogFileStampsEveryLineAndRollsOverPast200Kilobytes()
 		{
 			string file = Path.Combine(Path.GetTempPath(), "log-" + Guid.NewGuid().ToString("N"), "day.log");
 			LogFile log = LogFile.FromPath(file);
@@ -111,6 +153,15 @@ namespace FileManager.Tests
 			Assert.Equal(2, lines.Length);
 			Assert.Matches(@"^\d\d:\d\d:\d\d: Start: File Manager$", lines[0]);
 			Assert.Matches(@"^\d\d:\d\d:\d\d: second line$", lines[1]);
+
+			// A day's log is kept up to 200 KB; a bigger one is moved to .bak when it is opened.
+			File.WriteAllBytes(file, new byte[200 * 1024]);
+			LogFile.FromPath(file);
+			Assert.Equal(200 * 1024, new FileInfo(file).Length);
+			File.WriteAllBytes(file, new byte[200 * 1024 + 1]);
+			LogFile.FromPath(file);
+			Assert.Equal(0, new FileInfo(file).Length);
+			Assert.Equal(200 * 1024 + 1, new FileInfo(file + ".bak").Length);
 			Directory.Delete(Path.GetDirectoryName(file), true);
 		}
 	}

@@ -54,6 +54,19 @@ namespace FileManager.Tests
 			return manager;
 		}
 
+		/// <summary>
+		/// Runs the queue and cancels it once the first operation has reported progress.
+		/// </summary>
+		private static void CancelAfterFirstBlock(FileOperationManager manager, ManualResetEvent completed)
+		{
+			ManualResetEvent progressed = new ManualResetEvent(false);
+			manager.GetListItem(0).FileOperation.ProgressChanged += (sender, e) => progressed.Set();
+			manager.Run();
+			Assert.True(progressed.WaitOne(20000));
+			manager.Cancel();
+			Assert.True(completed.WaitOne(20000));
+		}
+
 		private static string NewFolder()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "pc-" + Guid.NewGuid().ToString("N"));
@@ -199,17 +212,57 @@ namespace FileManager.Tests
 				FileOperationManager manager = Manager(receiver, folder, out completed);
 				foreach (RemoteFileInfo file in ListFiles(receiver, "0"))
 					manager.AddCopyOperation(file, folder);
-				ManualResetEvent progressed = new ManualResetEvent(false);
-				manager.GetListItem(0).FileOperation.ProgressChanged += (sender, e) => progressed.Set();
 
-				manager.Run();
-				Assert.True(progressed.WaitOne(20000));
-				manager.Cancel();
-				Assert.True(completed.WaitOne(20000));
+				CancelAfterFirstBlock(manager, completed);
 
 				Assert.Equal(RemoteFileOperationStatusEnum.Cancelled, manager.GetListItem(0).FileOperation.Status);
 				Assert.Equal(RemoteFileOperationStatusEnum.Cancelled, manager.GetListItem(1).FileOperation.Status);
 				Assert.Empty(Directory.GetFiles(folder));
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void ACopyWhoseLocalFileCannotBeOpenedFailsAndEndsTheQueue()
+		{
+			using (Receiver receiver = new Receiver())
+			{
+				receiver.AddFile("0", "C.txt", 10);
+				receiver.Identify();
+				string folder = NewFolder();
+				Directory.CreateDirectory(Path.Combine(folder, "C.txt.PART"));
+				ManualResetEvent completed;
+				FileOperationManager manager = Manager(receiver, folder, out completed);
+
+				manager.AddCopyOperation(ListFiles(receiver, "0").Single(), folder);
+				manager.AddCopyOperation(new FileInfo(Path.Combine(folder, "missing.txt")), new RemoteFileInfo(receiver.Device, Path.Combine("0", "missing.txt")));
+				manager.Run();
+				Assert.True(completed.WaitOne(20000));
+
+				Assert.Equal(RemoteFileOperationStatusEnum.Failed, manager.GetListItem(0).FileOperation.Status);
+				Assert.Equal(RemoteFileOperationStatusEnum.Failed, manager.GetListItem(1).FileOperation.Status);
+				Assert.False(manager.IsRunning);
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void AnUploadCancelledAfterItsFirstBlockEndsCancelledAndTheReceiverStillAnswers()
+		{
+			using (Receiver receiver = new Receiver())
+			{
+				receiver.Identify();
+				string folder = NewFolder();
+				string local = Path.Combine(folder, "big.bin");
+				File.WriteAllBytes(local, new byte[4000000]);
+				ManualResetEvent completed;
+				FileOperationManager manager = Manager(receiver, folder, out completed);
+				manager.AddCopyOperation(new FileInfo(local), new RemoteFileInfo(receiver.Device, Path.Combine("0", "big.bin")));
+
+				CancelAfterFirstBlock(manager, completed);
+
+				Assert.Equal(RemoteFileOperationStatusEnum.Cancelled, manager.GetListItem(0).FileOperation.Status);
+				Assert.Equal("big.bin", Path.GetFileName(ListFiles(receiver, "0").Single().FileName));
 				Directory.Delete(folder, true);
 			}
 		}
