@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Globalization;
+using System.Runtime.CompilerServices;
 
 namespace GarviRo.Diagnostics {
 	public class LogFile {
@@ -55,6 +56,8 @@ namespace GarviRo.Diagnostics {
 
 		#endregion
 
+		// Synchronized, as calls from several threads share the Log writer.
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void WriteLine(string message) {
 			try {
 				// The writer is reopened in append mode and closed on every call, so no handle is

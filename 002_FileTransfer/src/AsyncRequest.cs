@@ -171,7 +171,9 @@ namespace FileTransfer
 					// Command exists ~ write it
 					if (BinaryCommand.Length == 0)
 					{
-						new StreamWriter(Connection.OutputStream) { NewLine = "\r\n" }.Write(Command);
+						// Text commands end with CR LF here too, and the writer is flushed so that the
+						// command leaves at once.
+						new StreamWriter(Connection.OutputStream) { NewLine = "\r\n", AutoFlush = true }.WriteLine(Command);
 					}
 						// Binary Command exists ~ write it
 					else

@@ -98,6 +98,10 @@ namespace FileTransfer
 				// Create destination file and then request data from current file position, starting at 0.
 				if (CreateLocalDestinationFile())
 				{
+					// This sets Status to Started, which Cancel requires before it touches Request.
+					// It comes before the request, as a failed send completes the copy at once.
+					OnStarted();
+
 					// The first block starts at offset 0. Later blocks resume from
 					// LocalStream.Position, which equals the bytes written so far.
 					RequestDownloadFromCurrentPosition(0, DownloadRetriesMax);
@@ -105,7 +109,6 @@ namespace FileTransfer
 				else
 				{
 					OnCompleted(RemoteFileOperationStatusEnum.Failed);
-					return;
 				}
 			}
 			else  // == RemoteFileCopyDirectionEnum.Upload
@@ -115,18 +118,16 @@ namespace FileTransfer
 				// Open source file first, 
 				if (OpenLocalSourceFile())
 				{
+					OnStarted();
+
 					// Then open destination file.
 					RequestOpenToUpload();
 				}
 				else
 				{
 					OnCompleted(RemoteFileOperationStatusEnum.Failed);
-					return;
 				}
 			}
-
-			// This sets Status to Started, which Cancel requires before it touches Request.
-			OnStarted();
 		}
 
 		/// <summary>

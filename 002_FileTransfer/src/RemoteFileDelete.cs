@@ -24,13 +24,12 @@ namespace FileTransfer
 		{
 			LogFile.Default.WriteLine("Remote file delete: Start: File: {0}", RemoteFile.FileName);
 
-			// The handler is attached before Send because Send notifies at once if the write
-			// fails.
+			// The handler is attached, and the delete marked Started, before Send because Send
+			// notifies at once if the write fails.
 			Request = RemoteFile.Location.DeleteFileAsync(RemoteFile.FileName);
 			Request.AsyncResponseReceived += Request_AsyncResponseReceived;
-			Request.Send();
-
 			OnStarted();
+			Request.Send();
 		}
 
 		private void Request_AsyncResponseReceived(object sender, EventArgs e)

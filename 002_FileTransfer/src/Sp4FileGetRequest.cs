@@ -151,6 +151,13 @@ namespace FileTransfer
                     // "BYTECOUNT" of $PASHR, so the read test data is ending in incompletion except 4KB block. 
                     // cf SP60 User Guide rev 2.3 Pa56.
                     bytesRead = Connection.InputStream.Read(buffer, 0, bufferSize);
+                    // If no bytes read, the stream has ended before the whole reply
+                    if (bytesRead == 0)
+                    {
+                        // Operation failed
+                        Failed = true;
+                        break;
+                    }
 
                     totalCount += bytesRead;
                     // New bytes go to the end of the stream. The position is then rewound so
@@ -173,8 +180,7 @@ namespace FileTransfer
                     if (ackRequired == ACK_REQUIRED && totalCount >= ackRequired)
 	                {
                         // Both markers are looked for in the first ACK_REQUIRED characters. If
-                        // neither is there, the state does not change and the next pass checks
-                        // again.
+                        // neither is there, the reply is not an answer to this request.
                         responseReader.Read(response, 0, ACK_REQUIRED);
 
                         string pashs = new string(response);
@@ -189,6 +195,10 @@ namespace FileTransfer
                             // ackRequired begins with position of $PASHS,FIL,GET,
                             ackRequired = searchedCharLength;
                         }
+                        else
+                        {
+                            Failed = true;
+                        }
 	                }
 
                     if (ackRequired == searchedCharLength && totalCount >= ackRequired)
@@ -202,7 +212,8 @@ namespace FileTransfer
                         int pashs = pashsData.IndexOf(FIL_GET_RESPONSE);
                         if (pashs != -1)
                         {
-                            // Calculate computed length
+                            // Calculate computed length from the two bytes after the FLAGS byte
+                            responseReader.ReadByte();
                             DataLength = responseReader.ReadByte() * 256 + responseReader.ReadByte();
 
                             // ackRequired does not begin with "\r\n"

@@ -79,6 +79,13 @@ namespace FileTransfer
                     // Reads repeat until the last listing line arrives. Each pass decodes the
                     // whole stream again from the start.
                     bytesRead = Connection.InputStream.Read(buffer, 0, bufferSize);
+                    // If no bytes read, the stream has ended before the last line
+                    if (bytesRead == 0)
+                    {
+                        // Operation failed
+                        Failed = true;
+                        break;
+                    }
                     totalBytesRead += bytesRead;
 
                     ResponseStream.Seek(0, SeekOrigin.End);
@@ -188,6 +195,8 @@ namespace FileTransfer
                     return fileList;
                 }
 
+                // A pattern such as "0/*.log" lists files of its folder, "0".
+                string folderName = PathName.IndexOfAny(new char[] { '*', '?' }) == -1 ? PathName : Path.GetDirectoryName(PathName);
                 int total = -1;
                 int returned = 0;
                 int index = 0;
@@ -230,7 +239,7 @@ namespace FileTransfer
                         {
                             fileList.Add(new RemoteFileInfo(device,
                                 (fields[8] == "D") ? (RemoteFileTypeEnum.Folder) : (RemoteFileTypeEnum.File),
-                                Path.Combine(PathName, fields[5]), fileLength, dateTime));
+                                Path.Combine(folderName, fields[5]), fileLength, dateTime));
 
                             // The total is taken from the first valid line and used as the
                             // expected count.

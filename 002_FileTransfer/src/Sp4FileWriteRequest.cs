@@ -131,6 +131,13 @@ namespace FileTransfer
                 {
                     // Reads repeat until a full "$PASHR,FIL,WRT," line ending in LF has arrived.
                     bytesRead = Connection.InputStream.Read(buffer, 0, bufferSize);
+                    // If no bytes read, the stream has ended before the reply line
+                    if (bytesRead == 0)
+                    {
+                        // Operation failed
+                        Failed = true;
+                        break;
+                    }
                     totalCount += bytesRead;
 
                     ResponseStream.Seek(0, SeekOrigin.End);

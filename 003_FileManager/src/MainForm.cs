@@ -241,6 +241,8 @@ namespace FileManager
 			catch (Exception exception)
 			{
 				MessageBox.Show(this, exception.Message);
+				// A connect attempt that throws leaves the controls ready for another.
+				EnableUI(StateEnum.Disconnected);
 			}
 		}
 		
@@ -929,7 +931,8 @@ namespace FileManager
 				// An empty path (no folder shown) means no directory can be created.
 				if (string.IsNullOrEmpty(baseDirectoryPath))
 					return false;
-				string directoryPath = Path.Combine(baseDirectoryPath, @"New directory");
+				// A name that is not there yet, so that no folder of the user's is removed.
+				string directoryPath = Path.Combine(baseDirectoryPath, Path.GetRandomFileName());
 				Directory.CreateDirectory(directoryPath);
 				Directory.Delete(directoryPath);
 				return true;

@@ -203,6 +203,14 @@ namespace FileManager
         /// </summary>
         void GetDriveListRequest_AsyncResponseReceived(object sender, EventArgs e)
         {
+            // A request that a newer one has replaced is only acknowledged, so that it stops
+            // listening and its reply is not shown.
+            if (sender != GetDriveListRequest)
+            {
+                (sender as AsyncRequest).Acknowledge();
+                return;
+            }
+
             if (GetDriveListRequest.Succeeded)
             {
                 List<RemoteDriveInfo> driveList = ConnectedDevice.GetDriveList(GetDriveListRequest);
@@ -228,6 +236,13 @@ namespace FileManager
 
         void GetFileListRequest_AsyncResponseReceived(object sender, EventArgs e)
         {
+            // As for the drive list, a replaced request is only acknowledged.
+            if (sender != GetFileListRequest)
+            {
+                (sender as AsyncRequest).Acknowledge();
+                return;
+            }
+
             if (GetFileListRequest.Succeeded)
             {
                 List<RemoteFileInfo> fileList = ConnectedDevice.GetFileList(GetFileListRequest);

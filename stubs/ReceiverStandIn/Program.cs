@@ -181,8 +181,8 @@ namespace ReceiverStandIn
 		}
 
 		/// <summary>
-		/// ACK, then "$PASHR,FIL,GET," with length (2 bytes), a flag that is 0 on the last block
-		/// (1 byte), the offset (4 bytes), the data, and the byte sum of all that after the prefix.
+		/// ACK, then "$PASHR,FIL,GET," with a flag that is 0 on the last block (1 byte), length
+		/// (2 bytes), the offset (4 bytes), the data, and the byte sum of all that after the prefix.
 		/// </summary>
 		static void Get(string name, string path, long start, int size)
 		{
@@ -204,9 +204,9 @@ namespace ReceiverStandIn
 					read += stream.Read(data, read, data.Length - read);
 			}
 			List<byte> block = new List<byte>();
+			block.Add(start + data.Length >= fileLength ? (byte)0 : (byte)1);
 			block.Add((byte)(data.Length >> 8));
 			block.Add((byte)data.Length);
-			block.Add(start + data.Length >= fileLength ? (byte)0 : (byte)1);
 			for (int shift = 24; shift >= 0; shift -= 8)
 				block.Add((byte)(start >> shift));
 			block.AddRange(data);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using FileTransfer;
@@ -102,6 +103,29 @@ namespace FileManager.Tests
 		}
 
 		[Fact]
+		public void ARefreshBeforeTheLastReplyLeavesNoRequestListeningAndTheNextShowsEachDriveOnce()
+		{
+			using (Receiver receiver = new Receiver("SP80"))
+			{
+				Directory.CreateDirectory(Path.Combine(receiver.Folder, "1"));
+				receiver.Identify();
+				ListView listView = new ListView();
+				ReceiverBrowser browser = new ReceiverBrowser(listView, new TextBox(), receiver.Device);
+				int replies = 0;
+				browser.DriveListRequestReceived += (sender, e) => Interlocked.Increment(ref replies);
+				// The first request is replaced before its reply is read, so only the second one
+				// tells its end.
+				browser.Start();
+				browser.Refresh();
+				Receiver.WaitFor(() => replies == 1);
+
+				browser.Refresh();
+				Receiver.WaitFor(() => replies == 2);
+				Assert.Equal(new[] { "Internal memory", "Log files", "SD card" }, Ui.Names(listView));
+			}
+		}
+
+		[Fact]
 		public void OpeningADriveListsItsFilesAndGoingUpReturnsToTheDrives()
 		{
 			using (Receiver receiver = new Receiver())
@@ -161,16 +185,18 @@ namespace FileManager.Tests
 			using (Receiver receiver = new Receiver())
 			{
 				receiver.AddFile("0", "old.txt", 10);
+				receiver.AddFile("0", "keep.log", 10);
 				receiver.Identify();
 				ManualResetEvent completed;
 				FileOperationManager manager = Manager(receiver, null, out completed);
 
-				manager.AddDeleteOperation(ListFiles(receiver, "0").Single());
+				// A pattern lists the files of its folder.
+				manager.AddDeleteOperation(ListFiles(receiver, Path.Combine("0", "*.txt")).Single());
 				manager.Run();
 				Assert.True(completed.WaitOne(20000));
 
 				Assert.Equal(RemoteFileOperationStatusEnum.Succeeded, manager.GetListItem(0).FileOperation.Status);
-				Assert.Empty(Directory.GetFiles(Path.Combine(receiver.Folder, "0")));
+				Assert.Equal(new[] { "keep.log" }, Directory.GetFiles(Path.Combine(receiver.Folder, "0")).Select(Path.GetFileName));
 			}
 		}
 
@@ -279,6 +305,67 @@ namespace FileManager.Tests
 				delete.Start();
 				Assert.True(completed.WaitOne(20000));
 				Assert.Equal(RemoteFileOperationStatusEnum.Failed, delete.Status);
+			}
+		}
+
+		[Fact]
+		public void AnOperationWhoseRequestCannotBeSentFailsAtOnce()
+		{
+			// The port is not open, so each request fails inside Send.
+			Sp4Device device = new Sp4Device(new SerialConnection(Path.Combine(Path.GetTempPath(), "COM98"), 19200));
+			string folder = NewFolder();
+			RemoteFileInfo file = new RemoteFileInfo(device, Path.Combine("0", "a.txt"));
+			foreach (RemoteFileOperation operation in new RemoteFileOperation[] {
+				new RemoteFileDelete(file), new RemoteFileCopy(file, new FileInfo(Path.Combine(folder, "a.txt.PART"))) })
+			{
+				operation.Start();
+				Assert.Equal(RemoteFileOperationStatusEnum.Failed, operation.Status);
+			}
+			Directory.Delete(folder, true);
+		}
+
+		/// <summary>
+		/// A connection that is not a serial port: the device's reply is read from memory, and what
+		/// is sent to it is kept.
+		/// </summary>
+		private sealed class MemoryConnection : AsyncConnection
+		{
+			public MemoryConnection(string reply)
+			{
+				InputStream = new MemoryStream(Encoding.ASCII.GetBytes(reply));
+				OutputStream = new MemoryStream();
+			}
+
+			public override bool IsOpen { get { return true; } }
+			public override void Open() { }
+			public override void Close() { }
+
+			public void Receive()
+			{
+				OnAsyncDataReceived();
+			}
+		}
+
+		[Fact]
+		public void ARequestSendsItsCommandLineAndFailsOnAReplyThatEndsEarlyOrAnswersSomethingElse()
+		{
+			long blockLength;
+			var cases = new Dictionary<string, Func<Device, AsyncRequest>>
+			{
+				{ "$PASHR,FIL,LST,2,0,a.txt,1,13122026,120000*00\r\n", device => device.GetFileListAsync("0") },
+				{ "$PASHR,FIL,W", device => device.OpenFileAsync(Path.Combine("0", "a.txt"), true, out blockLength) },
+				{ "$PASHR,FIL,WRT,0*00\r\n", device => device.GetFileBlockAsync(Path.Combine("0", "a.txt"), 0) },
+			};
+			foreach (var reply in cases)
+			{
+				MemoryConnection connection = new MemoryConnection(reply.Key);
+				AsyncRequest request = reply.Value(new Sp4Device(connection));
+				request.Send();
+				Thread receiving = new Thread(connection.Receive) { IsBackground = true };
+				receiving.Start();
+				Assert.True(receiving.Join(10000), "no end: " + reply.Key);
+				Assert.True(request.Failed, reply.Key);
+				Assert.EndsWith(request.Command + "\r\n", Encoding.ASCII.GetString(((MemoryStream)connection.OutputStream).ToArray()));
 			}
 		}
 

@@ -94,6 +94,30 @@ namespace FileManager.Tests
 		}
 
 		[Fact]
+		public void ARightClickInAPcFolderOffersCreateFolderAndLeavesItsFoldersAsTheyWere()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "pc-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(folder, "New directory"));
+			using (MainForm form = new MainForm())
+			{
+				form.Show();
+				ListView computerList = Ui.Field<ListView>(form, "computerListView");
+				ComputerBrowser browser = (ComputerBrowser)form.GetType().GetProperty("LocalBrowser", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+				browser.BrowserPath = folder;
+				browser.Refresh();
+
+				// Below the rows, where only Create folder can be offered.
+				typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+					.Invoke(computerList, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 100, computerList.Height - 30, 0) });
+				Assert.True(Ui.Field<ToolStripMenuItem>(form, "CreateDirectoryToolStripMenuItem").Enabled);
+				Assert.Equal(new[] { Path.Combine(folder, "New directory") }, Directory.GetDirectories(folder));
+				Ui.Field<ContextMenuStrip>(form, "ComputerContextMenuStrip").Close();
+				form.Close();
+			}
+			Directory.Delete(folder, true);
+		}
+
+		[Fact]
 		public void HelpAboutOpensAndFileExitCloses()
 		{
 			using (MainForm form = new MainForm())
