@@ -17,7 +17,7 @@ while [ $# -gt 0 ]; do
 done
 
 dotnet build "$top/FileManager.sln" -nologo -v q
-program="$top/003_FileManager/bin/Debug/net48"
+program="$top/FileManager/bin/Debug/net48"
 standin="$top/stubs/ReceiverStandIn/bin/Debug/net48"
 run="$top/run"
 mkdir -p "$run"
