@@ -137,9 +137,6 @@ namespace FileTransfer
                 int bufferSize = DownloadSize + 40;
                 byte[] buffer = new byte[bufferSize];
                 char[] response = new char[FIL_GET_RESPONSE.Length];
-                // The number of bytes needed before the two length bytes can be read. Until then
-                // ackRequired stays at ACK_REQUIRED.
-                int searchedCharLength = FLAGS_POSITION + 7;
                 
                 int bytesRead = 0;
                 BinaryReader responseReader = null;
@@ -183,17 +180,18 @@ namespace FileTransfer
                         // neither is there, the reply is not an answer to this request.
                         responseReader.Read(response, 0, ACK_REQUIRED);
 
-                        string pashs = new string(response);
-                        if (pashs.Contains("NAK"))
+                        string ackLine = new string(response);
+                        if (ackLine.Contains("NAK"))
                         {
                             // NAK : Invalid Command
                             LogFile.Default.WriteLine("File get request: NAK: Command: {0}", Command);
                             Failed = true;
                         }
-                        else if (pashs.Contains(ACK_RESPONSE))
+                        else if (ackLine.Contains(ACK_RESPONSE))
                         {
-                            // ackRequired begins with position of $PASHS,FIL,GET,
-                            ackRequired = searchedCharLength;
+                            // Next, the bytes up to the data are needed before the two length
+                            // bytes can be read.
+                            ackRequired = DATA_POSITION;
                         }
                         else
                         {
@@ -201,24 +199,23 @@ namespace FileTransfer
                         }
 	                }
 
-                    if (ackRequired == searchedCharLength && totalCount >= ackRequired)
+                    if (ackRequired == DATA_POSITION && totalCount >= ackRequired)
                     {
                         // Position stream after the acknowledge response
-                        ResponseStream.Seek(ACK_RESPONSE.Length + "\r\n".Length, SeekOrigin.Begin);
+                        ResponseStream.Seek(ACK_REQUIRED, SeekOrigin.Begin);
 
                         responseReader.Read(response, 0, FIL_GET_RESPONSE.Length);
 
-                        string pashsData = new string(response);
-                        int pashs = pashsData.IndexOf(FIL_GET_RESPONSE);
-                        if (pashs != -1)
+                        string header = new string(response);
+                        if (header.IndexOf(FIL_GET_RESPONSE) != -1)
                         {
                             // Calculate computed length from the two bytes after the FLAGS byte
                             responseReader.ReadByte();
                             DataLength = responseReader.ReadByte() * 256 + responseReader.ReadByte();
 
-                            // ackRequired does not begin with "\r\n"
-                            // ackRequired = "$PASHR,FIL,GET," + FLAGS(1byte) + LL(2byte) + DATA + CR LF <CR> <LF>
-                            ackRequired = 12 + 25 + DataLength + 3;
+                            // The whole reply: the bytes up to the data, the data, the checksum byte, CR
+                            // and LF.
+                            ackRequired = DATA_POSITION + DataLength + 3;
                         }
                         else
                         {

@@ -66,14 +66,14 @@ namespace FileTransfer
                 byte[] buffer = new byte[bufferSize];
                 int bytesRead = 0;
                 int totalBytesRead = 0;
-                int pashsTag = -1;
+                int fileCount = -1;
                 StreamReader responseReader = null;
-                string streamData = string.Empty;
+                string lastLineHeader = string.Empty;
                 // Failed is cleared here, so a reused instance does not carry over an earlier
                 // failure.
                 Failed = false;
 
-                bool isFInished = false;
+                bool isFinished = false;
                 do
                 {
                     // Reads repeat until the last listing line arrives. Each pass decodes the
@@ -104,37 +104,37 @@ namespace FileTransfer
                     }
 
                     // Response is "$PASHR,FIL,LST,xx,yy,........\r\n"
-                    if (pashsTag == -1 && totalBytesRead >= 17)
+                    if (fileCount == -1 && totalBytesRead >= 17)
                     {
-                        // Parse pashsTag
+                        // Parse the file count
                         Regex hdRegex = new Regex(@"PASHR,FIL,LST,([0-9]+),.+");
                         var hdMatch = hdRegex.Match(responseData);
                         if (hdMatch.Success)
                         {
-                            pashsTag = int.Parse(hdMatch.Groups[1].Value);
-                            if (pashsTag == 0)
+                            fileCount = int.Parse(hdMatch.Groups[1].Value);
+                            if (fileCount == 0)
                             {
-                                isFInished = true;
+                                isFinished = true;
                                 continue;
                             }
                             // The last entry carries index count-1. Once its line has a newline,
                             // the whole listing has arrived.
-                            streamData = String.Format("$PASHR,FIL,LST,{0},{1},", pashsTag, (pashsTag - 1));
+                            lastLineHeader = String.Format("$PASHR,FIL,LST,{0},{1},", fileCount, (fileCount - 1));
                         }
                     }
 
-                    if (string.IsNullOrEmpty(streamData) == false)
+                    if (string.IsNullOrEmpty(lastLineHeader) == false)
                     {
-                        int index = responseData.IndexOf(streamData);
+                        int index = responseData.IndexOf(lastLineHeader);
                         if (index != -1)
                         {
                             if (responseData.IndexOf('\n', index) != -1)
                             {
-                                isFInished = true;
+                                isFinished = true;
                             }
                         }
                     }
-                } while (!isFInished && !Failed);
+                } while (!isFinished && !Failed);
                 
                 // Split the response into lines
                 ResponseList = responseData.Split(new char[] { '\r', '\n' }).ToList();
@@ -272,7 +272,7 @@ namespace FileTransfer
                 fileList.Clear();
                 return fileList;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 fileList.Clear();
                 return fileList;

@@ -122,8 +122,8 @@ namespace FileTransfer
                 byte[] buffer = new byte[1024];
                 StreamReader responseReader = null;
                 string responseData;
-                int pashs;
-                string mpm = "$PASHR,FIL,WRT,";
+                int responseIndex;
+                string writeResponse = "$PASHR,FIL,WRT,";
                 Failed = false;
 
                 bool isFinished = false;
@@ -150,19 +150,19 @@ namespace FileTransfer
                     responseReader = new StreamReader(ResponseStream);
                     responseData = responseReader.ReadToEnd();
 
-                    pashs = responseData.IndexOf(mpm);
-                    if (pashs != -1)
+                    responseIndex = responseData.IndexOf(writeResponse);
+                    if (responseIndex != -1)
                     {
-                        if (responseData.IndexOf('\n', pashs) != -1)
+                        if (responseData.IndexOf('\n', responseIndex) != -1)
                         {
                             // Status 0 means success. The test is a plain substring match on the
                             // text after the header.
-                            if (responseData.Contains(mpm + "0"))
+                            if (responseData.Contains(writeResponse + "0"))
                             {
                                 // Write okay : Isue another write block or a close_no verification
                                 isFinished = true;
                             }
-                            else if (responseData.Contains(mpm + "11"))
+                            else if (responseData.Contains(writeResponse + "11"))
                             {
                                 // Bad SN
                                 Failed = true;
