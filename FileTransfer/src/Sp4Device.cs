@@ -113,8 +113,7 @@ namespace FileTransfer
         {
             // The returned request must be sent and completed before GetIdentification can read
             // ProductName.
-            AsyncRequest request = new Sp4IdentificationRequest(Connection);
-            return request;
+            return new Sp4IdentificationRequest(Connection);
         }
 
         /// <summary>
@@ -158,18 +157,17 @@ namespace FileTransfer
                 case SP60_DeviceName:
                 case MB2_DeviceName:
                 case SMAX_DeviceName:
-                    driveIndex = 2.ToString();
+                    driveIndex = ((int)Sp4MemoryEnum.USB_Memory).ToString();
                     break;
                 case SP80_DeviceName:
-                    driveIndex = 1.ToString();
+                    driveIndex = ((int)Sp4MemoryEnum.SD_Card).ToString();
                     break;
                 default:
-                    driveIndex = 2.ToString();
+                    driveIndex = ((int)Sp4MemoryEnum.USB_Memory).ToString();
                     break;
             }
 
-            AsyncRequest request = new Sp4FileStatusRequest(Connection, driveIndex);
-            return request;
+            return new Sp4FileStatusRequest(Connection, driveIndex);
         }
 
         /// <summary>
@@ -215,8 +213,7 @@ namespace FileTransfer
                     case SP60_DeviceName:
                     case MB2_DeviceName:
                     case SMAX_DeviceName:
-                        Sp4MemoryEnum removeable = (Sp4MemoryEnum.USB_Memory);
-                         rdi = new RemoteDriveInfo(this, RemoteDriveTypeEnum.Removable, ((int)removeable).ToString());
+                        rdi = new RemoteDriveInfo(this, RemoteDriveTypeEnum.Removable, ((int)Sp4MemoryEnum.USB_Memory).ToString());
                         driveList.Add(rdi);
                         break;
                     default:
@@ -234,8 +231,7 @@ namespace FileTransfer
         /// <returns></returns>
         public override AsyncRequest GetFileListAsync(string pathName)
         {
-            AsyncRequest result = new Sp4FileListRequest(Connection, pathName);
-            return result;
+            return new Sp4FileListRequest(Connection, pathName);
         }
 
         /// <summary>
@@ -331,7 +327,7 @@ namespace FileTransfer
                     // A short block ends the file. For example, a 1000-byte reply to a 32768-byte
                     // request is the last block. A file whose size is an exact multiple of 32 KB
                     // needs one more request that comes back shorter.
-                    endOfFile = ((length < fileGetRequest.DownloadSize) ? true : false);
+                    endOfFile = length < fileGetRequest.DownloadSize;
                 }
 
                 return true;
@@ -350,8 +346,7 @@ namespace FileTransfer
         /// <returns>The request.</returns>
         public override AsyncRequest DeleteFileAsync(string fileName)
         {
-            AsyncRequest request = new Sp4FileDeleteRequest(Connection, fileName);
-            return request;
+            return new Sp4FileDeleteRequest(Connection, fileName);
         }
 
         /// <summary>
@@ -368,8 +363,7 @@ namespace FileTransfer
             preferredBlockLength = Sp4FileWriteRequest.PREFERRED_BLOCK_LENGTH;
 
             // The receiver must reply to the open before any data blocks are written.
-            AsyncRequest request = new Sp4FileWriteRequest(Connection, fileName, createNew);
-            return request;
+            return new Sp4FileWriteRequest(Connection, fileName, createNew);
         }
 
         /// <summary>
@@ -383,8 +377,7 @@ namespace FileTransfer
             // A zero-length block with the end-of-file flag set closes the file at offset. The
             // buffer contents are never sent.
             byte[] buffer = new byte[1024];
-            AsyncRequest request = new Sp4FileWriteRequest(Connection, fileName, buffer, offset, 0, true);
-            return request;
+            return new Sp4FileWriteRequest(Connection, fileName, buffer, offset, 0, true);
         }
 
         /// <summary>
@@ -405,8 +398,7 @@ namespace FileTransfer
         {
             // offset is packed into 4 bytes and length into 2, so offsets must stay below 4 GB and
             // blocks below 64 KB.
-            AsyncRequest request = new Sp4FileWriteRequest(Connection, fileName, data, offset, length, endOfFile);
-            return request;
+            return new Sp4FileWriteRequest(Connection, fileName, data, offset, length, endOfFile);
         }
 
         /// <summary>

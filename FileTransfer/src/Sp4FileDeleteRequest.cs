@@ -132,7 +132,7 @@ namespace FileTransfer
                 
                 return true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return false;
             }

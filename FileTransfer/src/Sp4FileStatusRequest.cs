@@ -160,8 +160,8 @@ namespace FileTransfer
                         long.TryParse(responseLine[4], out totalMemory) &&
                         long.TryParse(responseLine[5], out freeMemory))
                     {
-                        TotalMemory = (long)totalMemory;
-                        FreeMemory = (long)freeMemory;
+                        TotalMemory = totalMemory;
+                        FreeMemory = freeMemory;
 
                         return true;
                     }
@@ -169,7 +169,7 @@ namespace FileTransfer
 
                 return false;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return false;
             }
