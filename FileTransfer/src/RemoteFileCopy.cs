@@ -81,10 +81,6 @@ namespace FileTransfer
 		/// </summary>
 		public long CopyFileSize { get; private set; }
 
-
-
-
-
 		/// <summary>
 		/// Starts the transfer by opening the source and destination files and asynchronously copying bytes from the
 		/// source file to the destination file.
@@ -218,10 +214,6 @@ namespace FileTransfer
 			}
 		}
 
-
-
-
-
 		private Stream LocalStream { get; set; }
 
 		/// <summary>
@@ -237,9 +229,9 @@ namespace FileTransfer
 				LocalStream = LocalFile.Open(FileMode.Create);
 				return LocalStream != null;
 			}
-			catch (Exception e1)
+			catch (Exception e)
 			{
-				LogFile.Default.WriteLine("Remote file copy: Create local destination file: {0} Failed: {1}", LocalFile.Name, e1.Message);
+				LogFile.Default.WriteLine("Remote file copy: Create local destination file: {0} Failed: {1}", LocalFile.Name, e.Message);
 				return false;
 			}
 		}
@@ -255,9 +247,9 @@ namespace FileTransfer
 				LocalStream = LocalFile.Open(FileMode.Open, FileAccess.Read);
 				return LocalStream != null;
 			}
-			catch (Exception e1)
+			catch (Exception e)
 			{
-				LogFile.Default.WriteLine("Remote file copy: Open local source file: {0} Failed: {1}", LocalFile.Name, e1.Message);
+				LogFile.Default.WriteLine("Remote file copy: Open local source file: {0} Failed: {1}", LocalFile.Name, e.Message);
 				return false;
 			}
 		}
@@ -275,10 +267,6 @@ namespace FileTransfer
 				LocalStream = null;
 			}
 		}
-
-
-
-
 
 		private void RequestDownloadFromCurrentPosition(long currentPosition, int retriesLeft)
 		{
@@ -418,10 +406,6 @@ namespace FileTransfer
 			}
 		}
 
-
-
-
-
 		/// <summary>
 		/// This is the position just past the last block the device accepted. A write retry
 		/// re-reads from here.
@@ -493,11 +477,11 @@ namespace FileTransfer
 			else
 			{
 				// End of file?
-				int bytes = LocalStream.ReadByte();
+				int nextByte = LocalStream.ReadByte();
 				// A full read can still end exactly at end of file, so one byte is peeked. A
 				// 2,048-byte file with 1,024-byte blocks therefore ends on the second block
 				// instead of sending an empty third.
-				if (bytes == -1)
+				if (nextByte == -1)
 				{
 					endOfFile = true;
 				}
