@@ -74,14 +74,14 @@ namespace FileManager
                 rk = Registry.LocalMachine.OpenSubKey(@"HARDWARE\DEVICEMAP\SERIALCOMM");
                 if (null != rk)
                 {
-                    foreach (string rk_vn in rk.GetValueNames())
+                    foreach (string valueName in rk.GetValueNames())
                     {
                         // Matches value names such as \Device\BtPort3 case-insensitively; the
                         // value data, not the name, is the port name that is stored.
                         rex = new Regex(@"^\\Device\\BtPort[0-9]+$", RegexOptions.IgnoreCase);
-                        if (true == rex.IsMatch(rk_vn))
+                        if (true == rex.IsMatch(valueName))
                         {
-                            bluetoothPortNames.Add(rk.GetValue(rk_vn).ToString());
+                            bluetoothPortNames.Add(rk.GetValue(valueName).ToString());
                         }
                     }
                     // Not reached if GetValue throws, so the key is then left open until
@@ -233,9 +233,9 @@ namespace FileManager
             public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
             {
                 // Sorted as text, so "COM10" comes before "COM2".
-                List<string> str=new List<string>(SerialPort.GetPortNames());
-                str.Sort();
-                return new StandardValuesCollection(str);
+                List<string> portNames = new List<string>(SerialPort.GetPortNames());
+                portNames.Sort();
+                return new StandardValuesCollection(portNames);
             }
         }
 

@@ -26,10 +26,6 @@ namespace FileManager
 
         #endregion
 
-        #region Fields
-
-        #endregion
-
         #region Protected properties
 
         /// <summary>

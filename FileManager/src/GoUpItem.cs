@@ -16,8 +16,7 @@ namespace FileManager
 
         public override ListViewItem CreateItem()
         {
-            ListViewItem item = base.CreateItem();
-            return item;
+            return base.CreateItem();
         }
 
         public override int GetImageIndex()

@@ -117,19 +117,19 @@ namespace FileManager
         {
             if (ConnectedDevice is Sp4Device)
             {
-                if (systemName == 0.ToString())
+                if (systemName == ((int)Sp4Device.Sp4MemoryEnum.Internal_User_Data).ToString())
                 {
                     return Properties.Resources.InternalMemoryFolder;
                 }
-                else if (systemName == 3.ToString())
+                else if (systemName == ((int)Sp4Device.Sp4MemoryEnum.Internal_Log_File).ToString())
                 {
                     return Properties.Resources.LogFilesFolder;
                 }
-                else if (systemName == 1.ToString())
+                else if (systemName == ((int)Sp4Device.Sp4MemoryEnum.SD_Card).ToString())
                 {
                     return Properties.Resources.SdCardFolder;
                 }
-                else if (systemName == 2.ToString())
+                else if (systemName == ((int)Sp4Device.Sp4MemoryEnum.USB_Memory).ToString())
                 {
                     return Properties.Resources.UsbMemoryFolder;
                 }
@@ -253,10 +253,7 @@ namespace FileManager
                 List<BrowserItem> fileItemList = new List<BrowserItem>();
 
                 // Add "Go up to parent" item
-                {
-                    BrowserItem item = new GoUpItem(this);
-                    folderItemList.Add(item);
-                }
+                folderItemList.Add(new GoUpItem(this));
 
                 foreach (RemoteFileInfo fileInfo in fileList)
                 {

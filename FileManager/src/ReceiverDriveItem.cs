@@ -41,8 +41,7 @@ namespace FileManager
         public override int GetImageIndex()
         {
             // Unknown drive types fall back to the generic drive icon.
-            RemoteDriveTypeEnum driveType = Drive.DriveType;
-            switch(driveType)
+            switch (Drive.DriveType)
             {
                 case RemoteDriveTypeEnum.Fixed:
                     return (int)Browser.ImageEnum.FixedDisk;
@@ -70,8 +69,7 @@ namespace FileManager
             {
                 case ItemTypeEnum.Drive:
                     {
-                        RemoteDriveTypeEnum driveType = Drive.DriveType;
-                        switch(driveType)
+                        switch (Drive.DriveType)
                         {
                             case RemoteDriveTypeEnum.Fixed:
                                 return Properties.Resources.FixedDrive;
