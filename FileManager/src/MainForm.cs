@@ -983,10 +983,10 @@ namespace FileManager
 		private System.Windows.Forms.ColumnHeader fileSize;
 		private System.Windows.Forms.ColumnHeader fileType;
 		private System.Windows.Forms.ListView receiverListView;
-		private System.Windows.Forms.ColumnHeader pcFilename;
-		private System.Windows.Forms.ColumnHeader pcFileSize;
-		private System.Windows.Forms.ColumnHeader pcFileType;
-		private System.Windows.Forms.ColumnHeader pcLastModified;
+		private System.Windows.Forms.ColumnHeader receiverFilename;
+		private System.Windows.Forms.ColumnHeader receiverFileSize;
+		private System.Windows.Forms.ColumnHeader receiverFileType;
+		private System.Windows.Forms.ColumnHeader receiverLastModified;
 		private System.Windows.Forms.ListView statusListView;
 		private System.Windows.Forms.ColumnHeader statusFilename;
 		private System.Windows.Forms.ColumnHeader statusSize;
@@ -1050,10 +1050,10 @@ namespace FileManager
 			this.tableLayoutPanel2 = new System.Windows.Forms.TableLayoutPanel();
 			this.devicePathTextBox = new System.Windows.Forms.TextBox();
 			this.receiverListView = new System.Windows.Forms.ListView();
-			this.pcFilename = new System.Windows.Forms.ColumnHeader();
-			this.pcFileSize = new System.Windows.Forms.ColumnHeader();
-			this.pcFileType = new System.Windows.Forms.ColumnHeader();
-			this.pcLastModified = new System.Windows.Forms.ColumnHeader();
+			this.receiverFilename = new System.Windows.Forms.ColumnHeader();
+			this.receiverFileSize = new System.Windows.Forms.ColumnHeader();
+			this.receiverFileType = new System.Windows.Forms.ColumnHeader();
+			this.receiverLastModified = new System.Windows.Forms.ColumnHeader();
 			this.statusListView = new System.Windows.Forms.ListView();
 			this.statusFilename = new System.Windows.Forms.ColumnHeader();
 			this.statusSize = new System.Windows.Forms.ColumnHeader();
@@ -1201,10 +1201,10 @@ namespace FileManager
 			// 
 			this.receiverListView.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			this.receiverListView.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
-									this.pcFilename,
-									this.pcFileSize,
-									this.pcFileType,
-									this.pcLastModified});
+									this.receiverFilename,
+									this.receiverFileSize,
+									this.receiverFileType,
+									this.receiverLastModified});
 			resources.ApplyResources(this.receiverListView, "receiverListView");
 			this.receiverListView.FullRowSelect = true;
 			this.receiverListView.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.Nonclickable;
@@ -1217,21 +1217,21 @@ namespace FileManager
 			this.receiverListView.KeyDown += new System.Windows.Forms.KeyEventHandler(this.receiverListView_KeyDown);
 			this.receiverListView.MouseClick += new System.Windows.Forms.MouseEventHandler(this.receiverListView_MouseClick);
 			// 
-			// pcFilename
+			// receiverFilename
 			// 
-			resources.ApplyResources(this.pcFilename, "pcFilename");
+			resources.ApplyResources(this.receiverFilename, "receiverFilename");
 			// 
-			// pcFileSize
+			// receiverFileSize
 			// 
-			resources.ApplyResources(this.pcFileSize, "pcFileSize");
+			resources.ApplyResources(this.receiverFileSize, "receiverFileSize");
 			// 
-			// pcFileType
+			// receiverFileType
 			// 
-			resources.ApplyResources(this.pcFileType, "pcFileType");
+			resources.ApplyResources(this.receiverFileType, "receiverFileType");
 			// 
-			// pcLastModified
+			// receiverLastModified
 			// 
-			resources.ApplyResources(this.pcLastModified, "pcLastModified");
+			resources.ApplyResources(this.receiverLastModified, "receiverLastModified");
 			// 
 			// statusListView
 			// 
