@@ -173,7 +173,7 @@ namespace FileTransfer
         /// <summary>
         /// Gets drive list
         /// </summary>
-        /// <param name="request">The list request. Obtained by call to GetListAsync.</param>
+        /// <param name="request">The list request. Obtained by call to GetDriveListAsync.</param>
         /// <returns></returns>
         public override List<RemoteDriveInfo> GetDriveList(AsyncRequest request)
         {
@@ -237,7 +237,7 @@ namespace FileTransfer
         /// <summary>
         /// Gets list of files and directories from remote device.
         /// </summary>
-        /// <param name="request">The list request. Obtained by call to GetListAsync.</param>
+        /// <param name="request">The list request. Obtained by call to GetFileListAsync.</param>
         /// <returns>The list of files.</returns>
         public override List<RemoteFileInfo> GetFileList(AsyncRequest request)
         {
@@ -279,7 +279,7 @@ namespace FileTransfer
         /// <summary>
         /// Gets the file block.
         /// </summary>
-        /// <param name="request">The request obtained from a call to GetFileBlock.</param>
+        /// <param name="request">The request obtained from a call to GetFileBlockAsync.</param>
         /// <param name="remoteStream">Contains the read data as response stream.</param>
         /// <param name="offset">Contains offset in the remote stream where the block begins.</param>
         /// <param name="length">Contains the length of the block. Actual length can be shorted in case of last 
@@ -300,8 +300,8 @@ namespace FileTransfer
             {
                 Sp4FileGetRequest fileGetRequest = request as Sp4FileGetRequest;
 
-                // The caller's block starts after the ACK line, the GET header, the FLAGS byte and
-                // the two length bytes.
+                // The caller's block starts after the ACK line, the GET header, the FLAGS byte, the
+                // two length bytes and the four offset bytes.
                 offset = Sp4FileGetRequest.DATA_POSITION;
                 BinaryReader remoteStreamReader = new BinaryReader(fileGetRequest.ResponseStream);
                 // Response: $PASHR,ACK*3D\r\n$PASHR,FIL,GET,FID,FLAGS,LL,LLLL,.....,CRC\r\n

@@ -45,7 +45,7 @@ namespace FileTransfer
     
         /// <summary>
         /// Constructor for Sp4FileGetRequest. This class implements the common logic of asynchronous request. 
-        /// Create an instance of FileGetRequest via call of Device.GetFileBlock method.
+        /// Create an instance of FileGetRequest via call of Device.GetFileBlockAsync method.
         /// </summary>
         /// <param name="connection">The connection to use.</param>
         /// <param name="fileName">The specified full file pathname to get.</param>

@@ -15,7 +15,7 @@ namespace FileTransfer
     {
         /// <summary>
         /// Constructor for Sp4FileListRequest. This class implements the common logic of asynchronous request. 
-        /// Create an instance of FileListRequest via call of Device.GetFileList method.
+        /// Create an instance of FileListRequest via call of Device.GetFileListAsync method.
         /// </summary>
         /// <param name="connection">The connection to use.</param>
         /// <param name="pathName">The path specification to match with possible multiple * and ? wildcards.</param>

@@ -33,7 +33,7 @@ namespace FileTransfer
 
         /// <summary>
         /// Constructor for Sp4FileWriteRequest. This class implements the common logic of asynchronous request. 
-        /// Create an instance of FileWriteRequest via call of Device.WriteFileBlock method.
+        /// Create an instance of FileWriteRequest via call of Device.WriteFileBlockAsync method.
         /// </summary>
         /// <param name="connection">The connection to use.</param>
         /// <param name="fileName">The specified full file pathname to write.</param>
