@@ -249,7 +249,7 @@ namespace FileManager
 		void deviceIdentification_AsyncResponseReceived(object sender, EventArgs e)
 		{
 			if (this.InvokeRequired)
-			{	// this happens in the context of the send/receive AsynConnection thread 
+			{	// this happens in the context of the send/receive AsyncConnection thread 
 				// The handler re-enters itself on the UI thread and returns, so its body only ever
 				// runs on the UI thread.
 				this.BeginInvoke(new System.Action(()=>deviceIdentification_AsyncResponseReceived(sender, e)));
@@ -289,7 +289,7 @@ namespace FileManager
 		void deviceBrowser_DriveListRequestReceived(object sender, EventArgs e)
 		{
 			if (this.InvokeRequired)
-			{	// this happens in the context of the send/receive AsynConnection thread 
+			{	// this happens in the context of the send/receive AsyncConnection thread 
 				this.BeginInvoke(new System.Action(()=>deviceBrowser_DriveListRequestReceived(sender, e)));
 				return;
 			}
@@ -359,7 +359,7 @@ namespace FileManager
 		void OperationManager_Completed(object sender, EventArgs e)
 		{
 			if (this.InvokeRequired)
-			{	// this happens in the context of the send/receive AsynConnection thread 
+			{	// this happens in the context of the send/receive AsyncConnection thread 
 				this.BeginInvoke(new System.Action(()=>OperationManager_Completed(sender, e)));
 				return;
 			}
