@@ -128,7 +128,7 @@ namespace FileTransfer
 
 		/// <summary>
 		/// Cancels the existing transfer. If its status is <see cref="RemoteFileOperationStatusEnum.Started">RemoteFileOperationStatusEnum.Started</see>, the
-		/// associated asynchronous request/response cycle is also canceled. The local file received from the remote device is closed, but it is left to user
+		/// reply to the associated asynchronous request is still read, then ignored. The local file received from the remote device is closed, but it is left to user
 		/// to decide if it should be kept or thrown away, buffered data is flushed to the file, if any.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.Synchronized)]
@@ -153,15 +153,15 @@ namespace FileTransfer
 						// The device is told to close the file at the local read position, which
 						// is the end of the last block read.
 						Request = RemoteFile.Location.CloseFileOnCancelAsync(RemoteFile.FileName, LocalStream.Position);
+						// The close request stops listening only once it has read its reply, so
+						// that reply is not left in the port for the next request.
+						Request.AsyncResponseReceived += (sender, e) => ((AsyncRequest)sender).Acknowledge();
 						Request.Send();
 					}
 
-					// Close the file first so that no pending requests are outstanding and cause errors.
+					// With the local file closed, the handler of a download's block in flight
+					// acknowledges that block once its reply has been read, and ignores it.
 					CloseLocalFile();
-					Request.Acknowledge();
-					// Removing a handler that was never attached has no effect, so uploads pass
-					// through here as well.
-					Request.AsyncResponseReceived -= Download_Request_AsyncResponseReceived;
 				}
 
 				OnCompleted(RemoteFileOperationStatusEnum.Cancelled);
@@ -289,11 +289,15 @@ namespace FileTransfer
 
 			// Cache in case status changes.
 			TimedOut = Request.TimedOut;
+			// A response after Cancel has closed the local file is only acknowledged.
+			if (LocalStream == null)
+			{
+				Request.Acknowledge();
+				return;
+			}
+
 			if (Request.Succeeded)
 			{
-				// Ignore responses after the local file has been closed.
-				if (LocalStream == null) return;
-
 				long offset = 0;
 				long length = 0;
 				bool eof = false;

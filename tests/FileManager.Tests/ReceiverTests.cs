@@ -56,16 +56,35 @@ namespace FileManager.Tests
 		}
 
 		/// <summary>
-		/// Runs the queue and cancels it once the first operation has reported progress.
+		/// Runs the queue and cancels it once the first operation has reported progress. Given the
+		/// connection, the data monitor waits for the cancel before it reads the port again, so the
+		/// block asked for after the first has no reply read yet when Cancel comes.
 		/// </summary>
-		private static void CancelAfterFirstBlock(FileOperationManager manager, ManualResetEvent completed)
+		private static void CancelAfterFirstBlock(FileOperationManager manager, ManualResetEvent completed, AsyncConnection connection = null)
 		{
 			ManualResetEvent progressed = new ManualResetEvent(false);
 			manager.GetListItem(0).FileOperation.ProgressChanged += (sender, e) => progressed.Set();
 			manager.Run();
+			if (connection != null)
+				connection.AsyncDataReceived += (sender, e) => completed.WaitOne(20000);
 			Assert.True(progressed.WaitOne(20000));
 			manager.Cancel();
 			Assert.True(completed.WaitOne(20000));
+		}
+
+		/// <summary>
+		/// Copies a small receiver file into the PC folder through a new queue, as the job after a
+		/// cancel; it must arrive byte-identical.
+		/// </summary>
+		private static void AssertTheNextCopyArrivesWhole(Receiver receiver, string folder)
+		{
+			byte[] content = receiver.AddFile("3", "A0001.347", 100000);
+			ManualResetEvent completed;
+			FileOperationManager manager = Manager(receiver, folder, out completed);
+			manager.AddCopyOperation(new RemoteFileInfo(receiver.Device, RemoteFileTypeEnum.File, Path.Combine("3", "A0001.347"), content.Length, DateTime.Now), folder);
+			manager.Run();
+			Assert.True(completed.WaitOne(20000));
+			Assert.Equal(content, File.ReadAllBytes(Path.Combine(folder, "A0001.347")));
 		}
 
 		private static string NewFolder()
@@ -239,11 +258,12 @@ namespace FileManager.Tests
 				foreach (RemoteFileInfo file in ListFiles(receiver, "0"))
 					manager.AddCopyOperation(file, folder);
 
-				CancelAfterFirstBlock(manager, completed);
+				CancelAfterFirstBlock(manager, completed, receiver.Connection);
 
 				Assert.Equal(RemoteFileOperationStatusEnum.Cancelled, manager.GetListItem(0).FileOperation.Status);
 				Assert.Equal(RemoteFileOperationStatusEnum.Cancelled, manager.GetListItem(1).FileOperation.Status);
 				Assert.Empty(Directory.GetFiles(folder));
+				AssertTheNextCopyArrivesWhole(receiver, folder);
 				Directory.Delete(folder, true);
 			}
 		}
@@ -288,6 +308,7 @@ namespace FileManager.Tests
 				CancelAfterFirstBlock(manager, completed);
 
 				Assert.Equal(RemoteFileOperationStatusEnum.Cancelled, manager.GetListItem(0).FileOperation.Status);
+				AssertTheNextCopyArrivesWhole(receiver, folder);
 				Assert.Equal("big.bin", Path.GetFileName(ListFiles(receiver, "0").Single().FileName));
 				Directory.Delete(folder, true);
 			}
